@@ -243,7 +243,7 @@ public class BotController : MonoBehaviour {
 	private void Update ()
 	{
         // Bots freeze entirely outside gameplay.
-        if (gm.gameState == GameStates.Gameplay)
+        if (gm.gameState == GameManager.GameState.Play)
         {
             float pldist = Vector3.Distance(gm.PL.transform.position, base.transform.position);
             // Non-fish bots are removed beyond 200 units from the player. Fish use their own

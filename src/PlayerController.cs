@@ -104,6 +104,7 @@ public class PlayerController : MonoBehaviour {
 		eattimer = 1;
 		attacktimer = 0.8f;
 		
+		gm.LoadPlayerData ();
 		healthMax = gm.playerInfo.HpMax;
 		energyMax = gm.playerInfo.EnergyMax;
 		foodMax = gm.playerInfo.FoodMax;
@@ -113,8 +114,6 @@ public class PlayerController : MonoBehaviour {
 		barEnergy.SetMax (energyMax);
 		barFood.SetMax (foodMax);
 		barOO.SetMax (airMax);
-		
-		gm.LoadPlayerData ();
 		
 		healthCurrent = gm.playerInfo.HpMax;
 		energyCurrent = gm.playerInfo.EnergyMax;
@@ -304,7 +303,7 @@ public class PlayerController : MonoBehaviour {
 		}
 		
 
-		if (gm.gameState == GameManager.GameState.running) {
+		if (gm.gameState == GameManager.GameState.Play) {
 			// Every 6 s one food point is lost. Once food is empty, each tick costs one health
 			// instead. Example: 100 food lasts 600 s.
 			t+=Time.deltaTime;

@@ -75,7 +75,3 @@ namespace Analytics
 	}
 }
 
-/// <summary>
-/// Raised by a dying bot with itself; SpawnBot uses it to drop the bot from plc.dinos.
-/// </summary>
-public delegate void BotDeadEvent(GameObject bot);
