@@ -4,7 +4,7 @@
 //   <object> <method> [args]   what a button or the joystick does; then one frame runs
 //   wait <seconds>             runs frames of 1/60 s
 //   key <KeyCode>              presses a key for the next frame
-//   place <object> <x> <y> <z> moves an object, in place of the terrain and physics
+//   place <object> <x> <y> <z> moves an object, in place of the terrain and physics; then one frame
 //   screen                     prints the scene's active UI
 using System;
 using System.Collections.Generic;
@@ -44,15 +44,20 @@ public static class Host
 		Console.WriteLine("> " + line);
 		string[] w = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
 		if (w.Length == 0) return;
+		string name = w[0] == "place" && w.Length > 1 ? w[1] : w[0];
 		if (w[0] == "wait")
 		{
 			for (int i = (int)Math.Round(F(w[1]) * 60); i > 0; i--) Engine.Frame(Step);
 		}
 		else if (w[0] == "key") Engine.Press((KeyCode)Enum.Parse(typeof(KeyCode), w[1]));
-		else if (w[0] == "place") Named(w[1]).transform.position = new Vector3(F(w[2]), F(w[3]), F(w[4]));
 		else if (w[0] == "screen") Screen();
-		else if (Named(w[0]) == null) Console.WriteLine("No object " + w[0]);
-		else if (w.Length < 2 || !Call(Named(w[0]), w[1], w.Skip(2).ToArray())) Console.WriteLine("No such method on " + w[0]);
+		else if (Named(name) == null) Console.WriteLine("No object " + name);
+		else if (w[0] == "place")
+		{
+			Named(name).transform.position = new Vector3(F(w[2]), F(w[3]), F(w[4]));
+			Frame();
+		}
+		else if (w.Length < 2 || !Call(Named(name), w[1], w.Skip(2).ToArray())) Console.WriteLine("No such method on " + w[0]);
 		else Frame();
 	}
 

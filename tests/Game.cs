@@ -20,6 +20,7 @@ public abstract class Game
 		foreach (string[] kv in prefs.Select(p => p.Split('='))) PlayerPrefs.SetInt(kv[0], int.Parse(kv[1]));
 		UnityEngine.Random.InitState(1);
 		Time.timeScale = 1;
+		Time.frameCount = 0;
 		Engine.errors.Clear();
 		Console.SetOut(log);
 		Host.Open(scene);
@@ -31,6 +32,13 @@ public abstract class Game
 	{
 		foreach (string line in lines) Host.Run(line);
 		Assert.Empty(Engine.errors);
+	}
+
+	/// <summary>Runs the game until an object of that name is there.</summary>
+	protected GameObject WaitFor(string name)
+	{
+		for (int i = 0; i < 300 && Find(name) == null; i++) Run("wait 1");
+		return Find(name);
 	}
 
 	protected static GameObject Find(string name) { return Host.Named(name); }
