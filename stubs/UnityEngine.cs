@@ -639,7 +639,7 @@ namespace UnityEngine
 		static bool Runs(MonoBehaviour b) { return b.Alive && b.enabled && b.gameObject.activeInHierarchy; }
 
 		/// <summary>Calls a script's method by name, if it has one; an error is logged and kept, as Unity does.</summary>
-		public static object Call(MonoBehaviour b, string name, params object[] args)
+		internal static object Call(MonoBehaviour b, string name, params object[] args)
 		{
 			Tuple<Type, string> key = Tuple.Create(b.GetType(), name);
 			MethodInfo m;

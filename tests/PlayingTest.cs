@@ -187,7 +187,7 @@ public class PlayingTest : Game
 			Assert.Equal("dino", a.tag);
 			Assert.Same(Find("_PolarBearBots").transform, a.transform.parent);
 		}
-		Assert.NotEmpty(GameObject.FindGameObjectsWithTag("food").Where(f => f.name == "Fishes" && f.transform.parent != null));
+		Assert.Contains(GameObject.FindGameObjectsWithTag("food"), f => f.name == "Fishes" && f.transform.parent != null);
 	}
 
 	[Fact]
