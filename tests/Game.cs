@@ -34,11 +34,16 @@ public abstract class Game
 		Assert.Empty(Engine.errors);
 	}
 
-	/// <summary>Runs the game until an object of that name is there.</summary>
-	protected GameObject WaitFor(string name)
+	/// <summary>Runs until an animal of that name spawns; others are sent past 200 units, which frees their slots.</summary>
+	protected BotController Spawn(string name)
 	{
-		for (int i = 0; i < 300 && Find(name) == null; i++) Run("wait 1");
-		return Find(name);
+		for (int i = 0; i < 300 && Find(name) == null; i++)
+		{
+			foreach (GameObject other in Plc.dinos.Where(d => d != null && d.name != name && !d.GetComponent<BotController>().isBro).ToArray())
+				other.transform.position = Find("Player").transform.position + new Vector3(0, 0, 300);
+			Run("wait 1");
+		}
+		return Get<BotController>(name);
 	}
 
 	protected static GameObject Find(string name) { return Host.Named(name); }

@@ -124,7 +124,7 @@ public class LevelFlowTest : Game
 	{
 		Open("game");
 		Run("Tutorial8 SetActive False", "GameManager ChangeState Play");
-		WaitFor("BotWolf");
+		Spawn("BotWolf");
 		Run("place BotWolf 0 41 4", "GameManager PlayerAttack", "wait 1", "place BotWolf 0 41 4", "GameManager PlayerAttack", "wait 1");
 		Assert.Equal(GameManager.GameState.Win, Gm.gameState);
 		Assert.Equal(650, Gm.playerInfo.XP);

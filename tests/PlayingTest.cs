@@ -14,18 +14,6 @@ public class PlayingTest : Game
 		Open("game", new[] { "LevelCurrent=2" }.Concat(prefs).ToArray());
 	}
 
-	/// <summary>Runs until an animal of that name spawns; others are sent past 200 units, which frees their slots.</summary>
-	BotController Spawn(string name)
-	{
-		for (int i = 0; i < 300 && Find(name) == null; i++)
-		{
-			foreach (GameObject other in Plc.dinos.Where(d => d != null && d.name != name && !d.GetComponent<BotController>().isBro).ToArray())
-				other.transform.position = Player.position + new Vector3(0, 0, 300);
-			Run("wait 1");
-		}
-		return Get<BotController>(name);
-	}
-
 	[Fact]
 	public void StickTurnsAndMovesTheBear()
 	{
@@ -223,24 +211,28 @@ public class PlayingTest : Game
 		Assert.Equal((heading + 180) % 360, stag.transform.eulerAngles.y % 360, 0);
 	}
 
-	/// <summary>A bear that joined at 20 units, and a hostile wolf by the bear.</summary>
-	BotController Ally(out BotController wolf)
+	/// <summary>A bear placed 20 units from the bear, with Respect 1.</summary>
+	BotController Ally()
 	{
 		Level("Respect=1");
 		BotController bear = Spawn("BotBear");
 		Run("place BotBear 40 41 60", "wait 0.1");
-		wolf = Spawn("BotWolf");
+		return bear;
+	}
+
+	/// <summary>A hostile wolf right by the bear.</summary>
+	BotController Hostile()
+	{
+		BotController wolf = Spawn("BotWolf");
 		wolf.agressive = true;
 		Run("place BotWolf 40 41 44");
-		return bear;
+		return wolf;
 	}
 
 	[Fact]
 	public void NearBearJoinsFollowsFightsAndLeaves()
 	{
-		Level("Respect=1");
-		BotController bear = Spawn("BotBear");
-		Run("place BotBear 40 41 60", "wait 0.1");
+		BotController bear = Ally();
 		Assert.True(bear.isBro);
 		Assert.Equal("1/1", TextOf("counterRESPECT"));
 		Run("wait 3");
@@ -248,8 +240,7 @@ public class PlayingTest : Game
 		Assert.Equal(0, bear.state);
 		Run("place BotBear 40 41 60", "wait 0.05");
 		Assert.Equal(1, bear.state);
-		BotController wolf;
-		bear = Ally(out wolf);
+		BotController wolf = Hostile();
 		Run("wait 20");
 		Assert.True(wolf.healthCurrent < wolf.healthMax);
 		Run("place BotBear 40 41 75", "wait 0.1");
@@ -259,8 +250,8 @@ public class PlayingTest : Game
 	[Fact]
 	public void OneAllyAttackInFiftyKillsTheAlly()
 	{
-		BotController wolf;
-		BotController bear = Ally(out wolf);
+		BotController bear = Ally();
+		BotController wolf = Hostile();
 		wolf.healthCurrent = 100000;
 		for (int i = 0; i < 600 && !bear.isded; i++)
 		{
