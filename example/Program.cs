@@ -106,7 +106,7 @@ public static class Host
 			int number;
 			float real;
 			bool flag;
-			GameObject named = Named(a);
+			GameObject named = t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t) ? Named(a) : null;
 			object v = t == typeof(string) ? a
 				: t == typeof(int) && int.TryParse(a, out number) ? (object)number
 				: t == typeof(float) && float.TryParse(a, NumberStyles.Float, CultureInfo.InvariantCulture, out real) ? (object)real
