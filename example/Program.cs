@@ -5,7 +5,7 @@
 //   wait <seconds>             runs frames of 1/60 s
 //   key <KeyCode>              presses a key for the next frame
 //   place <object> <x> <y> <z> moves an object, in place of the terrain and physics; then one frame
-//   screen                     prints the scene's active UI
+//   screen                     prints the scene's fog, its active UI, then its active world objects
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -45,6 +45,12 @@ public static class Host
 		string[] w = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
 		if (w.Length == 0) return;
 		string name = w[0] == "place" && w.Length > 1 ? w[1] : w[0];
+		try { Run(w, name); }
+		catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is ArgumentException) { Console.WriteLine("Malformed command: " + line); }
+	}
+
+	static void Run(string[] w, string name)
+	{
 		if (w[0] == "wait")
 		{
 			for (int i = (int)Math.Round(F(w[1]) * 60); i > 0; i--) Engine.Frame(Step);
@@ -122,19 +128,36 @@ public static class Host
 
 	static void Screen()
 	{
-		Console.WriteLine("scene " + Engine.scene);
-		foreach (GameObject o in Engine.objects.Where(o => o.activeInHierarchy))
+		Console.WriteLine("scene " + Engine.scene + ", fog " + (RenderSettings.fog ? "on, end " + RenderSettings.fogEndDistance.ToString(CultureInfo.InvariantCulture) : "off"));
+		GameObject[] shown = Engine.objects.Where(o => o.activeInHierarchy).ToArray();
+		foreach (GameObject o in shown)
 		{
 			Text text = o.GetComponent<Text>();
 			Image image = o.GetComponent<Image>();
+			int turned = Whole(o.transform.localEulerAngles.z);
+			string at = " at " + o.transform.localPosition + (turned == 0 ? "" : " turned " + turned);
 			if (o.transform is RectTransform)
-				Console.WriteLine("  " + o.name + " panel at " + o.transform.localPosition);
+				Console.WriteLine("  " + o.name + " panel" + at);
 			else if (text != null && text.enabled)
-				Console.WriteLine("  " + o.name + " \"" + text.text + "\" at " + o.transform.localPosition);
+				Console.WriteLine("  " + o.name + " \"" + text.text + "\"" + at);
 			else if (image != null && image.enabled)
-				Console.WriteLine("  " + o.name + " image " + (image.sprite == null ? "none" : image.sprite.name) + " " + image.color + " fill " + image.fillAmount.ToString("F2", CultureInfo.InvariantCulture) + " at " + o.transform.localPosition);
+				Console.WriteLine("  " + o.name + " image " + (image.sprite == null ? "none" : image.sprite.name) + " " + image.color + " fill " + image.fillAmount.ToString("F2", CultureInfo.InvariantCulture) + at);
+		}
+		foreach (GameObject o in shown.Where(o => !(o.transform is RectTransform) && o.GetComponent<Text>() == null && o.GetComponent<Image>() == null))
+		{
+			if (!o.GetComponents<Component>().Any(c => c is Collider || c is Rigidbody || c is Animation || c is MeshRenderer || c is SkinnedMeshRenderer || c is MonoBehaviour)) continue;
+			Animation animation = o.GetComponent<Animation>();
+			Rigidbody body = o.GetComponent<Rigidbody>();
+			SkinnedMeshRenderer skin = o.GetComponent<SkinnedMeshRenderer>();
+			Console.WriteLine("  " + o.name + (o.tag == "Untagged" ? "" : " [" + o.tag + "]") + " at " + o.transform.position + " heading " + Whole(o.transform.eulerAngles.y)
+				+ (animation != null && animation.playing != null ? " playing " + animation.playing : "")
+				+ (body != null && body.velocity.sqrMagnitude > 0 ? " velocity " + body.velocity : "")
+				+ (skin != null && skin.material != null ? " material " + skin.material.name : ""));
 		}
 	}
+
+	/// <summary>An angle in whole degrees, 0..359.</summary>
+	static int Whole(float degrees) { return ((int)Math.Round(degrees) % 360 + 360) % 360; }
 
 	static GameObject Obj(string name, GameObject parent = null, float x = 0, float y = 0, float z = 0, string tag = "Untagged", bool active = true)
 	{
@@ -202,7 +225,7 @@ public static class Host
 		foreach (string skin in new[] { "BEAR_diff", "BEAR_diff_spec", "BEAR_diff_spec2", "BEAR_diff_spe3c" })
 			Resources.Add("BearTextures/" + skin, new Material { name = skin });
 		foreach (string hat in new[] { "yshanka", "sharv", "cviter", "balalaika", "kid" })
-			Resources.Add("BearShapki/" + hat, Obj(hat, null, 0, 0.3f, 0));
+			Resources.Add("BearShapki/" + hat, Obj(hat, null, 0, 0.3f, 0).AddComponent<MeshRenderer>().gameObject);
 	}
 
 	static void Bot(string name, float distToFollow, float distToAttack, float speed, int health)
@@ -221,6 +244,7 @@ public static class Host
 
 	static void Menu()
 	{
+		RenderSettings.fog = false;
 		GameObject canvas = Obj("Canvas");
 		RectTransform main = Panel("MainMenu", canvas);
 		Picture("BtnLevels", main.gameObject, 0, 60, "play");
@@ -308,7 +332,7 @@ public static class Host
 		Picture("btnPause", hud, 450, 300, "pause");
 		plc.fishArrow = Picture("fishArrow", hud, 0, 200, "arrow").gameObject;
 		plc.fishTable = Picture("fishTable", hud, 0, 230, "fishtable").gameObject;
-		Obj("SingleJoyBack", hud, -400, -200).AddComponent<GUITexture>();
+		Obj("SingleJoyBack", null, -400, -200).AddComponent<GUITexture>();
 		GameObject radarObject = Picture("Radar", hud, -400, 200, "radar").gameObject;
 		Radar radar = radarObject.AddComponent<Radar>();
 		radar.gr = Enumerable.Range(0, 7).Select(i => Picture("Blip" + i, radarObject, 0, 0, "blip").gameObject).ToArray();
@@ -382,8 +406,8 @@ public static class Host
 		cam.AddComponent<Camera>();
 		cam.AddComponent<RemoveFog>();
 		Obj("Shadow").AddComponent<follow>().tr = player.transform;
-		Obj("Skeleton1", null, 30, 41, 30, "dino");
-		Obj("Skeleton2", null, 0, 41, -190, "dino");
+		Obj("Skeleton1", null, 30, 41, 30, "dino").AddComponent<MeshRenderer>();
+		Obj("Skeleton2", null, 0, 41, -190, "dino").AddComponent<MeshRenderer>();
 		Box(Obj("BotBorder", null, 0, 41, -150, "botBorder"), 400, 40, 2, true);
 		Box(Obj("car", null, -40, 41, 0, "car"), 4, 3, 6);
 		GameObject crate = Obj("Crate", null, 20, 41, 0);
