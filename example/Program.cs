@@ -44,13 +44,13 @@ public static class Host
 		Console.WriteLine("> " + line);
 		string[] w = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
 		if (w.Length == 0) return;
-		string name = w[0] == "place" && w.Length > 1 ? w[1] : w[0];
-		try { Run(w, name); }
+		try { Run(w); }
 		catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is ArgumentException) { Console.WriteLine("Malformed command: " + line); }
 	}
 
-	static void Run(string[] w, string name)
+	static void Run(string[] w)
 	{
+		string name = w[0] == "place" && w.Length > 1 ? w[1] : w[0];
 		if (w[0] == "wait")
 		{
 			for (int i = (int)Math.Round(F(w[1]) * 60); i > 0; i--) Engine.Frame(Step);
