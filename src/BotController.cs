@@ -94,6 +94,7 @@ public class BotController : MonoBehaviour {
     {
         solo = true;
         yield return new WaitForSeconds(10);
+        solo = false;
     }
 
     IEnumerator BearDead()
@@ -117,28 +118,36 @@ public class BotController : MonoBehaviour {
 		}
 	}
 
+	/// <summary>
+	/// True for the named species, whether placed in the scene or instantiated as "(Clone)".
+	/// </summary>
+	private bool IsKind(string kind)
+	{
+		return base.name == kind || base.name == kind + "(Clone)";
+	}
+
 	public void ChangeState(int a)
 	{
 		state = a;
         if (a == 0)
         {
-            if (base.name == "BotStag")
+            if (IsKind("BotStag"))
             {
                 anim.Play("idle");
             }
-            else if (base.name == "BotFox")
+            else if (IsKind("BotFox"))
             {
                 anim.Play("idle1");
             }
-            else if (base.name == "BotWolf")
+            else if (IsKind("BotWolf"))
             {
                 anim.Play("idleNormal");
             }
-            else if (base.name == "BotFish")
+            else if (IsKind("BotFish"))
             {
                 anim.Play("swim");
             }
-            else if (base.name == "BotPolar")
+            else if (IsKind("BotPolar"))
             {
                 anim.Play("idle");
             }
@@ -159,23 +168,23 @@ public class BotController : MonoBehaviour {
             // A new random turn rate of -65 to 65 degrees per second is picked only on entering
             // the run state. The walk state keeps whatever rate was last picked.
             turnSpeed = UnityEngine.Random.Range(-65f, 65f);
-            if (base.name == "BotStag")
+            if (IsKind("BotStag"))
             {
                 anim.Play("run");
             }
-            else if (base.name == "BotFox")
+            else if (IsKind("BotFox"))
             {
                 anim.Play("walk");
             }
-            else if (base.name == "BotWolf")
+            else if (IsKind("BotWolf"))
             {
                 anim.Play("run");
             }
-            else if (base.name == "BotFish")
+            else if (IsKind("BotFish"))
             {
                 anim.Play("swim");
             }
-            else if (base.name == "BotPolar")
+            else if (IsKind("BotPolar"))
             {
                 anim.Play("run");
             }
@@ -186,23 +195,23 @@ public class BotController : MonoBehaviour {
         }
         else if (a == 2)
         {
-            if (base.name == "BotStag")
+            if (IsKind("BotStag"))
             {
                 anim.Play("walk");
             }
-            else if (base.name == "BotFox")
+            else if (IsKind("BotFox"))
             {
                 anim.Play("walk");
             }
-            else if (base.name == "BotWolf")
+            else if (IsKind("BotWolf"))
             {
                 anim.Play("walk");
             }
-            else if (base.name == "BotFish")
+            else if (IsKind("BotFish"))
             {
                 anim.Play("swim");
             }
-            else if (base.name == "BotPolar")
+            else if (IsKind("BotPolar"))
             {
                 anim.Play("walk1");
             }
@@ -213,23 +222,23 @@ public class BotController : MonoBehaviour {
         }
         else if (a == 7)
         {
-            if (base.name == "BotStag")
+            if (IsKind("BotStag"))
             {
                 anim.Play("hornAttack1");
             }
-            else if (base.name == "BotFox")
+            else if (IsKind("BotFox"))
             {
                 anim.Play("idle2");
             }
-            else if (base.name == "BotWolf")
+            else if (IsKind("BotWolf"))
             {
                 anim.Play("standBite");
             }
-            else if (base.name == "BotFish")
+            else if (IsKind("BotFish"))
             {
                 anim.Play("swim");
             }
-            else if (base.name == "BotPolar")
+            else if (IsKind("BotPolar"))
             {
                 anim.Play("punch");
             }
@@ -248,7 +257,7 @@ public class BotController : MonoBehaviour {
             float pldist = Vector3.Distance(gm.PL.transform.position, base.transform.position);
             // Non-fish bots are removed beyond 200 units from the player. Fish use their own
             // 480-unit limit further down.
-            if (base.name != "BotFish" && pldist > 200)
+            if (!IsKind("BotFish") && pldist > 200)
             {
                 if (isBro)
                 {
@@ -420,7 +429,7 @@ public class BotController : MonoBehaviour {
 
                         if (Time.frameCount % 12 == 0)
                         {
-                            int mysteryNumber = UnityEngine.Random.Range(1, 80);
+                            int mysteryNumber = UnityEngine.Random.Range(0, 80);
 
                             if (mysteryNumber == 0)
                             {
@@ -485,16 +494,16 @@ public class BotController : MonoBehaviour {
                                     {
                                         plc.healthCurrent -= 2;
                                         plc.SoundPlay("soundDamage");
-                                        if (base.name == "BotStag")
+                                        if (IsKind("BotStag"))
                                         {
                                             plc.SoundPlay("soundAttackStag");
                                         }
-                                        else if (base.name == "BotWolf")
+                                        else if (IsKind("BotWolf"))
                                         {
                                             plc.SoundPlay("soundAttackWolf");
 
                                         }
-                                        else if (base.name == "BotFox")
+                                        else if (IsKind("BotFox"))
                                         {
                                             plc.SoundPlay("soundAttackFox");
                                         }
@@ -527,7 +536,7 @@ public class BotController : MonoBehaviour {
                                 runSpeed = speedDino;
                             }
                         }
-                        if (base.name == "BotFish")
+                        if (IsKind("BotFish"))
                         {
                             float num3 = Vector3.Distance(gm.PL.transform.position, base.transform.position);
                             if (num3 > 480)
@@ -542,7 +551,7 @@ public class BotController : MonoBehaviour {
                         // Set before anything else, so this death branch runs only once.
                         isded = true;
                         Dying(this.gameObject);
-                        if (base.name == "BotStag")
+                        if (IsKind("BotStag"))
                         {
                             // Experience per kill: stag 200, wolf 150, polar 150, fox 100.
                             // Retagging the body as "food" makes it edible.
@@ -552,7 +561,7 @@ public class BotController : MonoBehaviour {
                             base.gameObject.tag = "food";
                             plc.SoundPlay("soundDieStag");
                         }
-                        else if (base.name == "BotFox")
+                        else if (IsKind("BotFox"))
                         {
                             base.gameObject.tag = "food";
                             gm.playerInfo.XP += 100;
@@ -560,7 +569,7 @@ public class BotController : MonoBehaviour {
                             anim.Play("death");
                             plc.SoundPlay("soundDieFox");
                         }
-                        else if (base.name == "BotWolf")
+                        else if (IsKind("BotWolf"))
                         {
                             base.gameObject.tag = "food";
                             gm.playerInfo.XP += 150;
@@ -568,7 +577,7 @@ public class BotController : MonoBehaviour {
                             anim.Play("death");
                             plc.SoundPlay("soundDieWolf");
                         }
-                        else if (base.name == "BotPolar")
+                        else if (IsKind("BotPolar"))
                         {
                             base.gameObject.tag = "food";
                             gm.playerInfo.XP += 150;

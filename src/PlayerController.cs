@@ -115,10 +115,10 @@ public class PlayerController : MonoBehaviour {
 		barFood.SetMax (foodMax);
 		barOO.SetMax (airMax);
 		
-		healthCurrent = gm.playerInfo.HpMax;
-		energyCurrent = gm.playerInfo.EnergyMax;
-		foodCurrent = gm.playerInfo.FoodMax;
-		airCurrent = gm.playerInfo.O2Max;
+		healthCurrent = gm.playerInfo.PHEALTH;
+		energyCurrent = gm.playerInfo.PENERGY;
+		foodCurrent = gm.playerInfo.PFOOD;
+		airCurrent = gm.playerInfo.PO2;
 		
 		// PPL takes the level before it is raised to at least 1.
 		PPL = gm.playerInfo.PLEVEL;
@@ -481,9 +481,9 @@ public class PlayerController : MonoBehaviour {
 					SaveHatPurchase(bname);
 					EnableHat(bname, cur, off);
 				}
+			} else {
+				LANRIDORFlurry.Instance.pSetEventKeyVal("Shop Buy Attribute No Money", bname);
 			}
-
-			LANRIDORFlurry.Instance.pSetEventKeyVal("Shop Buy Attribute No Money", bname);
 
 		} else if (cur.gameObject.activeSelf) {
 			// Turn knob is Skin 
@@ -565,7 +565,8 @@ public class PlayerController : MonoBehaviour {
 	public void BuyXP (string s) {
 		// Costs are health 150, energy 100, food 200, o2 250, attack 200 and party 300, paid in XP
 		// (shown as gold). Each upgrade adds 5 to its bar, except attack (+20) and party (+34).
-		LANRIDORFlurry.Instance.pSetEventKeyVal("Upgrade "+s, barHealthE.pcur.ToString());
+		LANRIDORFlurry.Instance.pSetEventKeyVal("Upgrade "+s, (s=="energy" ? barEnergyE : s=="food" ? barFoodE : s=="o2" ? barO2E
+			: s=="attack" ? barATKE : s=="party" ? barPartyE : barHealthE).pcur.ToString());
 		if (s=="health") {
 			// Upgrades stop once the bar's current value equals its max.
 			if (gm.playerInfo.XP>=150 && barHealthE.pcur!=barHealthE.pmax) {

@@ -20,7 +20,7 @@ Debug.Log("<color=red>"+"OBJS:"+g.Length.ToString()+"</color>");
 	
 	// Update is called once per frame
 	void Update () {
-	if(on){
+	if(on && g.Length>0){
 		for(int i=1;i<=5;i++){
 		// x wraps to 0 at the array length, so the scan resumes where the last frame stopped.
 		x++; if(x>=g.Length){x=0;}

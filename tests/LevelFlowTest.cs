@@ -166,11 +166,17 @@ public class LevelFlowTest : Game
 	public void LevelNextSavesAndLoadsTheNextLevel()
 	{
 		Open("game", "LevelCurrent=2");
+		Plc.healthCurrent = 30;
+		Plc.foodCurrent = 44;
+		Run("wait 0.02");
+		Plc.WINWIN();
 		Gm.playerInfo.XP = 77;
 		Run("GameManager LevelNext");
 		Assert.Equal(3, PlayerPrefs.GetInt("LevelCurrent"));
 		Assert.Equal(3, Gm.playerInfo.LevelCurrent);
 		Assert.Equal(77, Gm.playerInfo.XP);
+		Assert.Equal(30, Plc.healthCurrent);
+		Assert.Equal(44, Plc.foodCurrent);
 	}
 
 	[Fact]

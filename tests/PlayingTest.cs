@@ -152,6 +152,23 @@ public class PlayingTest : Game
 	}
 
 	[Fact]
+	public void InstantiatedAnimalPlaysItsClipsAndPaysWhenKilled()
+	{
+		Level();
+		GameObject copy = (GameObject)Object.Instantiate(Resources.Load("BotFox"), new Vector3(40, 41, 60), Quaternion.identity);
+		BotController fox = copy.GetComponent<BotController>();
+		fox.Dying += bot => { };
+		fox.ChangeState(7);
+		Assert.Equal("idle2", copy.GetComponent<Animation>().playing);
+		fox.healthCurrent = 0;
+		Run("wait 0.02");
+		Assert.Equal("food", copy.tag);
+		Assert.Equal("death", copy.GetComponent<Animation>().playing);
+		Assert.Equal(100, Gm.playerInfo.XP);
+		Assert.Equal(1, Plc.counterFox);
+	}
+
+	[Fact]
 	public void JumpPlaysItsSoundAndSetsTheVelocityOnce()
 	{
 		Level();
