@@ -58,14 +58,14 @@ public class BotController : MonoBehaviour {
 		// A bot starts at full health, so any damage at all makes healthCurrent < healthMax and
 		// turns it aggressive in Update.
 		healthCurrent = healthMax;
-		if ((base.name != "BotFish") && (base.name != "BotFish(Clone)")) {
-			if ((base.name == "BotBear") || (base.name == "BotBear(Clone)")){
+		if (!IsKind("BotFish")) {
+			if (IsKind("BotBear")){
 				
 				anim = base.GetComponentInChildren<Animation> ();
 			} else {
 				anim = base.GetComponent<Animation> ();
 			}
-			if ((base.name == "BotPolar") || (base.name == "BotPolar(Clone)")) {
+			if (IsKind("BotPolar")) {
 				anim.Play ("walk1");
 			} else {
 				anim.Play ("walk");
@@ -109,8 +109,8 @@ public class BotController : MonoBehaviour {
 		// On the first activation this runs after Awake, so anim is already assigned. Every
 		// re-enable resets the bot to walking.
 		state = 2;
-		if ((base.name != "BotFish") && (base.name != "BotFish(Clone)")) {
-			if ((base.name == "BotPolar") || (base.name == "BotPolar(Clone)")) {
+		if (!IsKind("BotFish")) {
+			if (IsKind("BotPolar")) {
 				anim.Play ("walk1");
 			} else {
 				anim.Play ("walk");
@@ -151,7 +151,7 @@ public class BotController : MonoBehaviour {
             {
                 anim.Play("idle");
             }
-            else if ((base.name == "BotBear") || (base.name == "BotBear(Clone)"))
+            else if (IsKind("BotBear"))
             {
                 if (plc.isInWater())
                 {
@@ -188,7 +188,7 @@ public class BotController : MonoBehaviour {
             {
                 anim.Play("run");
             }
-            else if ((base.name == "BotBear") || (base.name == "BotBear(Clone)"))
+            else if (IsKind("BotBear"))
             {
                 anim.Play("run");
             }
@@ -215,7 +215,7 @@ public class BotController : MonoBehaviour {
             {
                 anim.Play("walk1");
             }
-            else if ((base.name == "BotBear") || (base.name == "BotBear(Clone)"))
+            else if (IsKind("BotBear"))
             {
                 anim.Play("walk");
             }
@@ -242,7 +242,7 @@ public class BotController : MonoBehaviour {
             {
                 anim.Play("punch");
             }
-            else if ((base.name == "BotBear") || (base.name == "BotBear(Clone)"))
+            else if (IsKind("BotBear"))
             {
                 anim.Play("4LegsClawsAttackL");
             }
@@ -447,7 +447,7 @@ public class BotController : MonoBehaviour {
                             }
 
                         }
-                        if ((base.name == "BotBear") || (base.name == "BotBear(Clone)"))
+                        if (IsKind("BotBear"))
                         {
                             // A bear's speed is reset every frame, because the chase code below
                             // lowers it near the player.
