@@ -73,7 +73,7 @@ public class BotController : MonoBehaviour {
 		} else {
 			// The fish's Animation sits under a child named "Fish", so that child must exist in
 			// the prefab.
-			anim = ((Transform)base.transform.FindChild ("Fish")).gameObject.GetComponentInChildren<Animation> ();
+			anim = base.transform.FindChild ("Fish").gameObject.GetComponentInChildren<Animation> ();
 		}
 		// Needs a scene object named "GameManager" that also carries the PlayerController.
 		gm = GameObject.Find ("GameManager").GetComponent<GameManager> ();
@@ -267,20 +267,19 @@ public class BotController : MonoBehaviour {
             }
             if (isBro)
             {
-                float fHorse = Vector3.Distance(gm.PL.transform.position, base.transform.position);
                 // An ally runs one unit faster than the player, so it can keep up.
                 runSpeed = plc.runSpeed + 1;
                 
                 // Hysteresis: an ally stops within 2x distToAttack and only starts again beyond
                 // 3x. With distToAttack 5 it stops under 10 and resumes over 15, which avoids
                 // flickering between idle and run.
-                if (broEnemy == null && fHorse < distToAttack * 2)
+                if (broEnemy == null && pldist < distToAttack * 2)
                 {
                     ChangeState(0); // idle
                     isStaying = true;
                 }else if (isStaying)
                 {
-                    if (fHorse > distToAttack * 3 || broEnemy != null)
+                    if (pldist > distToAttack * 3 || broEnemy != null)
                     {
                         isStaying = false;
                         ChangeState(1);
@@ -334,8 +333,8 @@ public class BotController : MonoBehaviour {
                         // 1-in-10 attack roll gives about 0.6 attacks per second.
                         if (Time.frameCount % 10 == 0)
                         {
-                            int num2 = UnityEngine.Random.Range(0, 10);
-                            if (num2 == 0 && Vector3.Distance(broEnemy.transform.position, heddog.transform.position) < distToAttack)
+                            int roll = UnityEngine.Random.Range(0, 10);
+                            if (roll == 0 && Vector3.Distance(broEnemy.transform.position, heddog.transform.position) < distToAttack)
                             {
                                 // One attack in 50 kills the ally instead of hurting the enemy.
                                 // Random.Range with ints excludes the top, so this is 0 to 49.
@@ -352,7 +351,7 @@ public class BotController : MonoBehaviour {
                                     ChangeState(7);
                                 }
                             }
-                            else if (num2 == 1 && fDino < distToAttack * 2f)
+                            else if (roll == 1 && fDino < distToAttack * 2f)
                             {
                                 ChangeState(2);
                             }
@@ -364,7 +363,7 @@ public class BotController : MonoBehaviour {
                         }
                     }
 
-                }else if(fHorse > distToFollow)
+                }else if(pldist > distToFollow)
                 {
                     NoBroAnymore();
                 }else
@@ -429,19 +428,19 @@ public class BotController : MonoBehaviour {
 
                         if (Time.frameCount % 12 == 0)
                         {
-                            int mysteryNumber = UnityEngine.Random.Range(0, 80);
+                            int roll = UnityEngine.Random.Range(0, 80);
 
-                            if (mysteryNumber == 0)
+                            if (roll == 0)
                             {
                                 ChangeState(0); // idle
                             }
 
-                            if (mysteryNumber == 1)
+                            if (roll == 1)
                             {
                                 ChangeState(1);
                             }
 
-                            if (mysteryNumber == 2)
+                            if (roll == 2)
                             {
                                 ChangeState(2);
                             }
@@ -455,15 +454,15 @@ public class BotController : MonoBehaviour {
                         }
                         if (base.gameObject.tag == "dino")
                         {
-                            float num = Vector3.Distance(gm.PL.transform.position, base.transform.position);
+                            float fPlayer = Vector3.Distance(gm.PL.transform.position, base.transform.position);
 
-                            if (num > 200)
+                            if (fPlayer > 200)
                             {
 
                                 Dying(this.gameObject);
                                 Destroy(base.gameObject);
                             }
-                            if (num < distToFollow && agressive)
+                            if (fPlayer < distToFollow && agressive)
                             {
                                 // Chases only when within distToFollow and already aggressive.
                                 // Otherwise the bot wanders at speedDino.
@@ -489,8 +488,8 @@ public class BotController : MonoBehaviour {
                                 {
                                     // One chance in 8 every 10th frame, and only when heddog is
                                     // within 7 units of the player, to deal 2 damage.
-                                    int num2 = UnityEngine.Random.Range(0, 8);
-                                    if (num2 == 0 && Vector3.Distance(gm.PL.transform.position, heddog.transform.position) < 7f)
+                                    int roll = UnityEngine.Random.Range(0, 8);
+                                    if (roll == 0 && Vector3.Distance(gm.PL.transform.position, heddog.transform.position) < 7f)
                                     {
                                         plc.healthCurrent -= 2;
                                         plc.SoundPlay("soundDamage");
@@ -509,12 +508,12 @@ public class BotController : MonoBehaviour {
                                         }
                                         ChangeState(7);
                                     }
-                                    else if (num2 == 1 && num < distToAttack * 2f)
+                                    else if (roll == 1 && fPlayer < distToAttack * 2f)
                                     {
                                         ChangeState(2);
                                     }
 
-                                    if (num > distToAttack * 2)
+                                    if (fPlayer > distToAttack * 2)
                                     {
                                         ChangeState(1);
                                     }
@@ -522,7 +521,7 @@ public class BotController : MonoBehaviour {
                                 // Slows to a quarter of speedDino inside 0.75x distToAttack, so
                                 // the bot does not run through the player. With speedDino 8 it
                                 // drops to 2.
-                                if (num < distToAttack * 0.75f)
+                                if (fPlayer < distToAttack * 0.75f)
                                 {
                                     runSpeed = speedDino / 4f;
                                 }
@@ -538,8 +537,8 @@ public class BotController : MonoBehaviour {
                         }
                         if (IsKind("BotFish"))
                         {
-                            float num3 = Vector3.Distance(gm.PL.transform.position, base.transform.position);
-                            if (num3 > 480)
+                            float fPlayer = Vector3.Distance(gm.PL.transform.position, base.transform.position);
+                            if (fPlayer > 480)
                             {
                                 Destroy(base.gameObject);
                             }
