@@ -45,7 +45,7 @@ void Start()
 		LoadPlayerData();
 
         // Locks buttons using LevelEnded and LevelMax, so the data must load first.
-        UpdateStars(lvlButton.Length);
+        LockClosedLevels(lvlButton.Length);
 	}
 
 // Загрузка данных игрока
@@ -136,7 +136,7 @@ public void LoadSurvival()
 		}
 
 // Блокируем кнопки закрытых уровней
-	void UpdateStars(int n)
+	void LockClosedLevels(int n)
 	{
 		for(int i = 0; i < n; i++)
 		{
