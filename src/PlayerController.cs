@@ -979,11 +979,11 @@ public class PlayerController : MonoBehaviour {
 
 	public void LookForBros(){
 		// At most one bear joins per call.
-		GameObject enem = dinos.Find (BroCandidate ());
+		GameObject bro = dinos.Find (BroCandidate ());
 		
-		if (enem != null) {
-			enem.GetComponent<BotController>().isBro=true;
-			bros.Add(enem);
+		if (bro != null) {
+			bro.GetComponent<BotController>().isBro=true;
+			bros.Add(bro);
 		}
 	}
 
