@@ -102,7 +102,7 @@ public class SpawnBot : MonoBehaviour {
 						}
 						// New bots need 15 units of clearance from every tracked bot.
 						if (md > 15){
-							g = Instantiate(Resources.Load("BotWolf") as GameObject, transform.position + new Vector3(0, 1.5f, 0), Quaternion.Euler(new Vector3(0, Random.Range(0, 359), 0))) as GameObject;
+							g = Instantiate(Resources.Load("BotWolf"), transform.position + new Vector3(0, 1.5f, 0), Quaternion.Euler(new Vector3(0, Random.Range(0, 359), 0))) as GameObject;
 							g.transform.SetParent(GameObject.Find("_PolarBearBots").transform);
 							g.name = "BotWolf";
 							// Subscribing before Add keeps the handler and list in step.
