@@ -121,7 +121,7 @@ public class BotController : MonoBehaviour {
 	/// <summary>
 	/// True for the named species, whether placed in the scene or instantiated as "(Clone)".
 	/// </summary>
-	private bool IsKind(string kind)
+	public bool IsKind(string kind)
 	{
 		return base.name == kind || base.name == kind + "(Clone)";
 	}

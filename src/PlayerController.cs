@@ -965,10 +965,10 @@ public class PlayerController : MonoBehaviour {
 			if (dude == null)
 				return false;
 
-			if (dude.name != "BotBear" && dude.name != "BotBear(Clone)")
+			BotController dudeData = dude.GetComponent<BotController> ();
+			if (!dudeData.IsKind("BotBear"))
 				return false;
 
-			BotController dudeData = dude.GetComponent<BotController> ();
 			if (dudeData.isBro || dudeData.isded || dudeData.solo)
 				return false;
 
